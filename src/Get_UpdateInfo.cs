@@ -4,7 +4,7 @@ namespace LiveUpdate
     /// Plain data holder for one update check. Every field is a string, and nothing here validates
     /// them.
     /// </summary>
-    public class Get_UpdateInfo
+    public struct UpdateInfo
     {
         /// <summary>
         /// 0 自动升级提示 1 可用升级提示

@@ -238,10 +238,10 @@ namespace LiveUpdate
             //保存到配置文件中;
             clsStorage myStorage = new clsStorage();
             myStorage.LoadFromFile(clsUpdateInfo.myLiveUpdate.SettingPath);
-            myStorage.SelectNode2(Define.ElementName.上次更新时间.ToString(), Define.ElementName.更新设置.ToString());
-            // Stores the reminder delay in days as text under the tick attribute; for example, the
+            myStorage.SelectNode2("LiveUpdate", "UpdateAfterDays");
+            // Stores the reminder delay in days as text where GetVerInfo reads it; for example, the
             // third choice writes "7".
-            myStorage.SetAttrValue(Define.AttributeName.tick.ToString(), this.T_UpdateAfterTime.ToString());
+            myStorage.SetAttrValue("value", this.T_UpdateAfterTime.ToString());
             myStorage.SaveToFile(clsUpdateInfo.myLiveUpdate.SettingPath);
             this.DialogResult = DialogResult.Cancel;
             this.Close();
