@@ -113,11 +113,6 @@ namespace LiveUpdate
         /// </summary>
         public void StartLiveUpdate()
         {
-            if (threadOne != null)
-            {
-                threadOne.Abort();
-            }
-
             threadOne = new Thread(new ThreadStart(this.GetVerInfo));
             threadOne.Start();
         }
@@ -554,7 +549,7 @@ namespace LiveUpdate
                     System.IO.Stream st_res = response.GetResponseStream();
 
                     System.IO.Stream so =
-                        new System.IO.FileStream(destFile, System.IO.FileMode.OpenOrCreate,
+                        new System.IO.FileStream(destFile, System.IO.FileMode.Create,
                                         System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite);
 
                     _DoEvent(url, destFile, totalBytes, 0, false, "准备下载！");
