@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
@@ -92,6 +93,17 @@ namespace LiveUpdate.Tests
             settings.Load(update.SettingPath);
             DateTime last = DateTime.Parse(settings.SelectSingleNode("//LastTimeUpdate/@value").Value);
             Assert.Equal(expected != "none", DateTime.Now - last < TimeSpan.FromMinutes(1));
+        }
+
+        [Fact]
+        public void VersionFileIsReadOverHttp()
+        {
+            string url;
+            using (DialogTests.Serve(Encoding.UTF8.GetBytes(LiveUpdateFile(Newer)), out url))
+            {
+                update.UpdateUrl = url + "version.xml";
+                Assert.Equal("read SoftVersion 1.3 f", Check(null));
+            }
         }
 
         [Fact]

@@ -101,6 +101,23 @@ namespace LiveUpdate.Tests
             return port;
         }
 
+        // 在本机回答一次请求
+        internal static HttpListener Serve(byte[] body, out string url)
+        {
+            url = "http://127.0.0.1:" + FreePort() + "/";
+            HttpListener server = new HttpListener();
+            server.Prefixes.Add(url);
+            server.Start();
+            server.BeginGetContext(ar =>
+            {
+                HttpListenerResponse response = server.EndGetContext(ar).Response;
+                response.ContentLength64 = body.Length;
+                response.OutputStream.Write(body, 0, body.Length);
+                response.Close();
+            }, null);
+            return server;
+        }
+
         [Fact]
         public void CheckOpensOneDialogWithTheServersVersion()
         {
@@ -145,18 +162,9 @@ namespace LiveUpdate.Tests
         public void UpdateDownloadsStartsTheNewVersionAndExits()
         {
             byte[] program = File.ReadAllBytes(typeof(DialogTests).Assembly.Location);
-            string url = "http://127.0.0.1:" + FreePort() + "/";
-            using (HttpListener server = new HttpListener())
+            string url;
+            using (Serve(program, out url))
             {
-                server.Prefixes.Add(url);
-                server.Start();
-                server.BeginGetContext(ar =>
-                {
-                    HttpListenerResponse response = server.EndGetContext(ar).Response;
-                    response.ContentLength64 = program.Length;
-                    response.OutputStream.Write(program, 0, program.Length);
-                    response.Close();
-                }, null);
                 //上次更新留下的文件
                 File.WriteAllBytes(Path.Combine(Home, "temp.exe"), new byte[program.Length + 1000]);
                 Directory.CreateDirectory(Path.Combine(Home, "update"));
