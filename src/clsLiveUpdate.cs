@@ -158,7 +158,8 @@ namespace LiveUpdate
             {
                 System.Reflection.Assembly assembly = System.Reflection.Assembly.LoadFile(Application.ExecutablePath);
                 System.Version Ver = assembly.GetName().Version;
-                return Convert.ToDouble(Ver.Major.ToString() + "." + Ver.Minor.ToString());
+                //次版本号补足5位再比较，1.10 才大于 1.9
+                return Convert.ToDouble(Ver.Major.ToString() + "." + Ver.Minor.ToString("00000"));
             }
         }
         public double AssemblyReVersion
@@ -167,7 +168,7 @@ namespace LiveUpdate
             {
                 System.Reflection.Assembly assembly = System.Reflection.Assembly.LoadFile(Application.ExecutablePath);
                 System.Version Ver = assembly.GetName().Version;
-                return Convert.ToDouble(Ver.Build.ToString() + "." + Ver.Revision.ToString());
+                return Convert.ToDouble(Ver.Build.ToString() + "." + Ver.Revision.ToString("00000"));
             }
         }
         #endregion
@@ -313,15 +314,15 @@ namespace LiveUpdate
                     _softVer = ConvertDouble(s[0], 0);
                     break;
                 case 2:
-                    _softVer = ConvertDouble(ver, 0);
+                    _softVer = ConvertDouble(s[0] + "." + s[1].PadLeft(5, '0'), 0);
                     break;
                 case 3:
-                    _softVer = ConvertDouble(s[0] + "." + s[1], 0);
+                    _softVer = ConvertDouble(s[0] + "." + s[1].PadLeft(5, '0'), 0);
                     _reVer = ConvertDouble(s[2], 0);
                     break;
                 case 4:
-                    _softVer = ConvertDouble(s[0] + "." + s[1], 0);
-                    _reVer = ConvertDouble(s[2] + "." + s[3], 0);
+                    _softVer = ConvertDouble(s[0] + "." + s[1].PadLeft(5, '0'), 0);
+                    _reVer = ConvertDouble(s[2] + "." + s[3].PadLeft(5, '0'), 0);
                     break;
                 default:
                     break;
@@ -472,7 +473,7 @@ namespace LiveUpdate
             }
             if (UpdateResult > 0)
             {
-                if (TestUser == "" || ("," + TestUser + ",").IndexOf("," + this.CurUserId + ",") >= 0)
+                if (TestUser == "" || TestUser.IndexOf("," + this.CurUserId + ",") >= 0)
                 {
                     m_UpdateType = ut;
                     OnUpdateComplete_T(ut);
@@ -541,14 +542,16 @@ namespace LiveUpdate
             int errTimes = 0;
             while (true)
             {
+                HttpWebResponse response = null;
+                System.IO.Stream so = null;
                 try
                 {
-                    HttpWebResponse response = (HttpWebResponse)((HttpWebRequest)System.Net.WebRequest.Create(url)).GetResponse();
+                    response = (HttpWebResponse)((HttpWebRequest)System.Net.WebRequest.Create(url)).GetResponse();
 
                     long totalBytes = response.ContentLength;
                     System.IO.Stream st_res = response.GetResponseStream();
 
-                    System.IO.Stream so =
+                    so =
                         new System.IO.FileStream(destFile, System.IO.FileMode.Create,
                                         System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite);
 
@@ -565,6 +568,7 @@ namespace LiveUpdate
 
                         double decProg = totalBytesDownloaded * 100d / totalBytes;
                         if (decProg >= 100) decProg = 100;
+                        if (decProg < 0) decProg = 0;//服务器未给出文件大小
 
                         _DoEvent(url, destFile, totalBytes, decProg, false, string.Format("已下载大小：{0}", FormatFileSize(totalBytesDownloaded)));
                     }
@@ -593,6 +597,9 @@ namespace LiveUpdate
                 }
                 finally
                 {
+                    //出错或取消时也关闭连接和文件
+                    if (so != null) so.Close();
+                    if (response != null) response.Close();
                     //暂停
                     System.Threading.Thread.Sleep(100);
                 }
@@ -612,8 +619,15 @@ namespace LiveUpdate
                 _LiveUpdateEventArgs.IsCompleted = iscompleted;
                 _LiveUpdateEventArgs.CurrentStatus = currentstatus;
 
-                this.ProgressChanged(this, _LiveUpdateEventArgs);
-                System.Windows.Forms.Application.DoEvents();
+                //有父窗体时在父窗体线程中激发，与其他事件一致
+                if (ParentForm != null)
+                {
+                    ParentForm.Invoke(this.ProgressChanged, new object[] { this, _LiveUpdateEventArgs });
+                }
+                else
+                {
+                    this.ProgressChanged(this, _LiveUpdateEventArgs);
+                }
             }
         }
         #endregion

@@ -26,8 +26,9 @@ namespace LiveUpdate.Tests
             Directory.CreateDirectory(dir);
             update.SettingPath = Path.Combine(dir, "belvoLin.xml");
             update.UpdateUrl = Path.Combine(dir, "version.xml");
-            update.MySoftVer = 1.2;
-            update.MySoftRVer = 3.4;
+            //本程序为 1.2.3.4：次版本号和修订号补足5位
+            update.MySoftVer = 1.00002;
+            update.MySoftRVer = 3.00004;
             update.MyDataVer = 5;
             update.OnReadComplete += delegate { result += "read "; };
             update.OnHappenError += e => result += "error" + e.ErrorId + " ";
@@ -62,6 +63,8 @@ namespace LiveUpdate.Tests
         [Theory]
         [InlineData("1.3.0.0", "5", "read SoftVersion 1.3.0.0 f")]
         [InlineData("1.2.3.5", "5", "read SoftVersion 1.2.3.5 f")]
+        [InlineData("1.10.0.0", "5", "read SoftVersion 1.10.0.0 f")]
+        [InlineData("1.2.3.10", "5", "read SoftVersion 1.2.3.10 f")]
         [InlineData("1.1.9.9", "5", "read none")]
         [InlineData("1.2.3.4", "6", "read DataVersion 6.0 d")]
         [InlineData("1.2.3.4", "5", "read none")]
@@ -72,6 +75,7 @@ namespace LiveUpdate.Tests
 
         [Theory]
         [InlineData("carol", "read none")]
+        [InlineData("", "read none")]
         [InlineData("bob", "read SoftVersion 1.3 f")]
         public void OnlyListedTestUsersAreOffered(string user, string expected)
         {
@@ -123,6 +127,22 @@ namespace LiveUpdate.Tests
                 form.Show();
                 Check(null);
                 Assert.Equal(Thread.CurrentThread.ManagedThreadId, thread);
+
+                int progressThread = 0;
+                done.Reset();
+                update.ProgressChanged += (sender, e) => { progressThread = Thread.CurrentThread.ManagedThreadId; if (e.IsCompleted) done.Set(); };
+                string url;
+                using (DialogTests.Serve(new byte[10], out url))
+                {
+                    update.DownUrl = url + "new.exe";
+                    update.StartDownload();
+                    while (!done.WaitOne(10))
+                    {
+                        Application.DoEvents();
+                    }
+                }
+                File.Delete(Path.Combine(Application.StartupPath, "temp.exe"));
+                Assert.Equal(Thread.CurrentThread.ManagedThreadId, progressThread);
             }
         }
     }
