@@ -40,11 +40,11 @@ namespace LiveUpdate
                 //这里是为了了防止可能在子线程中进行。
             }
 
-            LiveUpdate.frmUpdate wdate = new LiveUpdate.frmUpdate();
-            wdate.OnAppExit += new OnAppExit(Frm_OnAppExit);
-            wdate.SetUpdateInfo(e);
+            LiveUpdate.frmUpdate wUpdate = new LiveUpdate.frmUpdate();
+            wUpdate.OnAppExit += new OnAppExit(Frm_OnAppExit);
+            wUpdate.SetUpdateInfo(e);
             // ShowDialog blocks this handler until the dialog closes.
-            wdate.ShowDialog();
+            wUpdate.ShowDialog();
         }
         public event OnAppExit OnAppExit;
         /// <summary>

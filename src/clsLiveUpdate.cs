@@ -411,7 +411,7 @@ namespace LiveUpdate
             DataUpdateDes = sUpdate.GetAttrValue("value", "");
             //参数文件
             sUpdate.SelectNode2("LiveUpdate", "SettingXmlUrl");
-            string ss = sUpdate.GetAttrValue("value", "");
+            string SettingXmlUrl = sUpdate.GetAttrValue("value", "");
 
             //零时可运行用户列表
             sUpdate.SelectNode2("LiveUpdate", "TestUser");
@@ -431,7 +431,7 @@ namespace LiveUpdate
             ut.UpdateVer = "0";
             ut.UpdateType = "";
             ut.UpdateUrl = "";
-            ut.sxSettingXML = ss;
+            ut.sxSettingXML = SettingXmlUrl;
             //判断是否有更新内容
             //判断软件更新
             if (MySoftVer < SoftVer)
