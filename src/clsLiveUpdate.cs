@@ -494,11 +494,11 @@ namespace LiveUpdate
         {
             string[] fileSizeAry = { "Byte", "KB", "MB", "GB", "TB", "PB" };
 
-            double num = (double)size;
+            double num = size;
             int i = 0;
             while (num > 1024)
             {
-                num /= (double)1024;
+                num /= 1024;
                 i++;
 
                 if (i == 4)
@@ -546,7 +546,7 @@ namespace LiveUpdate
                 System.IO.Stream so = null;
                 try
                 {
-                    response = (HttpWebResponse)((HttpWebRequest)System.Net.WebRequest.Create(url)).GetResponse();
+                    response = (HttpWebResponse)System.Net.WebRequest.Create(url).GetResponse();
 
                     long totalBytes = response.ContentLength;
                     System.IO.Stream st_res = response.GetResponseStream();
@@ -559,12 +559,12 @@ namespace LiveUpdate
 
                     long totalBytesDownloaded = 0;
                     byte[] by = new byte[1024 * 4];
-                    int osize = st_res.Read(by, 0, (int)by.Length);
+                    int osize = st_res.Read(by, 0, by.Length);
                     while (osize > 0)
                     {
                         totalBytesDownloaded += osize;
                         so.Write(by, 0, osize);
-                        osize = st_res.Read(by, 0, (int)by.Length);
+                        osize = st_res.Read(by, 0, by.Length);
 
                         double decProg = totalBytesDownloaded * 100d / totalBytes;
                         if (decProg >= 100) decProg = 100;

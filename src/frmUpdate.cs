@@ -155,8 +155,7 @@ namespace LiveUpdate
             int hMenu = GetSystemMenu(this.Handle.ToInt32(), 0);
             // 0x400 makes nPosition a zero-based index, so this removes whatever item sits at
             // index 6 of the window's system menu.
-            int retValue = RemoveMenu(hMenu, 6, 0x400);
-            return (retValue);
+            return RemoveMenu(hMenu, 6, 0x400);
         }
 
         private enum FILEOP_FLAGS
@@ -220,9 +219,8 @@ namespace LiveUpdate
             // Recycle Bin.
             lpFileOp.fFlags &= ~FILEOP_FLAGS.FOF_ALLOWUNDO;
             lpFileOp.fAnyOperationsAborted = false;
-            int ret = SHFileOperation(ref lpFileOp);
             // Any nonzero shell result, including a missing folder, is reported as 1.
-            if (ret != 0)
+            if (SHFileOperation(ref lpFileOp) != 0)
                 return 1;
 
             return 0;
